@@ -1,0 +1,46 @@
+using System.IO;
+using System.Text;
+
+namespace NorleRio
+{
+    /// <summary>
+    /// Keeps a running CRC over every string written, so the checksum line at the end of an export
+    /// covers all text that came before it.
+    /// </summary>
+    public class MyStreamWriter:StreamWriter
+    {
+        public MyStreamWriter(string path):base (path)
+        {
+            
+        }
+        public ushort crc = 0;
+        /// <summary>
+        /// Calculates the CRC of the passed string and then calls the StreamWriter implementation.
+        /// </summary>
+        public override void Write(string value)
+        {
+            // Only the string overloads are hooked; other Write overloads, such as Write(int),
+            // leave the CRC unchanged. Non-ASCII characters are hashed as '?'.
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(value);
+            foreach (byte b in bytes)
+            {
+                this.crc = CRC16.CRC16_single(crc, b);
+            }
+            base.Write(value);
+        }
+        /// <summary>
+        /// Calculates the CRC of the passed string and then calls the StreamWriter implementation.
+        /// </summary>
+        public override void WriteLine(string value)
+        {
+            // The line terminator that WriteLine appends is not part of the CRC.
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(value);
+            foreach (byte b in bytes)
+            {
+                this.crc = CRC16.CRC16_single(crc, b);
+            }
+            base.WriteLine(value);
+        }
+    }
+
+}
