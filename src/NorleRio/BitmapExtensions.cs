@@ -236,20 +236,17 @@ namespace NorleRio
             // ** Border height equalizer ********************
             border.topY = tightestCommonBorder.topY;
             border.bottomY = tightestCommonBorder.bottomY;
-            // Forces the shared vertical span to 10 rows past topY whenever the span differs from
-            // 11, so the cloned height is always 11 pixels.
-            if (border.bottomY - border.topY < 11 || border.bottomY - border.topY > 11)
+            // Sets bottomY 10 rows past topY whenever the span is not 11 rows, so the cloned
+            // height is always 11 pixels.
+            if (border.bottomY - border.topY != 10)
             {
                 border.bottomY = 10 + border.topY;
             }
-            // Compares the sum of top and bottom against the height, not the bottom alone.
-            // Example: with height 20, topY 5 and bottomY 15, the sum of 20 is not greater than
-            // 20, so topY stays at 5.
-            if (border.bottomY + border.topY > bitmapOriginal.Height)
+            // A window that runs past the last row is moved up to the last 11 rows.
+            if (border.bottomY >= bitmapOriginal.Height)
             {
-                // This moves the window to the last 11 rows. bottomY is not updated here, so the
-                // check below uses the new topY with the old bottomY.
                 border.topY = bitmapOriginal.Height - 11;
+                border.bottomY = bitmapOriginal.Height - 1;
             }
 
             // ** Border width equalizer *********************
@@ -258,9 +255,9 @@ namespace NorleRio
                 border.rightX = 15 + border.leftX;
             }
 
-            // Returns null instead of cloning when the window would not fit by the same sum test.
-            // Callers must handle a null result.
-            if (border.topY + border.bottomY > bitmapOriginal.Height)
+            // Returns null instead of cloning when no 11-row window fits, that is when the bitmap
+            // is under 11 rows high. Callers must handle a null result.
+            if (border.topY < 0)
             {
                 return null;
             }

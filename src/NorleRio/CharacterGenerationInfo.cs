@@ -5,7 +5,7 @@ namespace NorleRio
 {
     /// <summary>
     /// NewlyGenerated starts out true, so a character is rendered the first time GenerateFromString
-    /// sees it.
+    /// sees it, and is cleared once its glyph is cut, so an edited glyph is kept.
     /// </summary>
     [Serializable]
 	public class CharacterGenerationInfo

@@ -163,6 +163,7 @@ namespace NorleRio
                     }
                     cgi.height = cgi.bitmapToGenerate.Height;
                     cgi.width = cgi.bitmapToGenerate.Width;
+                    cgi.NewlyGenerated = false;
                 }
             }
 

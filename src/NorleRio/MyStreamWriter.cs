@@ -33,13 +33,10 @@ namespace NorleRio
         /// </summary>
         public override void WriteLine(string value)
         {
-            // The line terminator that WriteLine appends is not part of the CRC.
-            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(value);
-            foreach (byte b in bytes)
-            {
-                this.crc = CRC16.CRC16_single(crc, b);
-            }
-            base.WriteLine(value);
+            // The line terminator is written as chars, outside Write(string), so it is not part of
+            // the CRC. The base WriteLine(string) is not called: on Mono it calls Write(string).
+            Write(value);
+            base.Write(CoreNewLine);
         }
     }
 
