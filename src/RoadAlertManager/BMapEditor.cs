@@ -154,10 +154,10 @@ namespace RoadAlertManager
 			if (colCount > 1)
 			{
                 int colOffset = 0;
-                if (dir == Direction.Right)
+                if (dir == Direction.Left)
                 {
-                    // Deleting to the right drops column 0, because reads start one column further
-                    // in. Deleting to the left drops the last column.
+                    // Deleting to the left drops column 0, because reads start one column further
+                    // in. Deleting to the right drops the last column.
                     colOffset = 1;
                 }
                 bool[,] bitArray = ImageToBitArray();
@@ -266,9 +266,9 @@ namespace RoadAlertManager
 				{
 					for (int col = 0; col < colCount - 1; col++)
 					{
-						// Right reads from col + 1, which moves the dots one column to the left on
-						// screen, and Left moves them one column to the right.
-						if (dir == Direction.Right)
+						// Left reads from col + 1, which moves the dots one column to the left on
+						// screen, and Right moves them one column to the right.
+						if (dir == Direction.Left)
 						{
 							if (bitArray[row, col + 1])
 							{

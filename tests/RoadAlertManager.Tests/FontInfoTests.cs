@@ -41,6 +41,11 @@ namespace RoadAlertManager.Tests
             FontInfo fontInfo = MakeFont("HELO 12", 8.25f);
             Assert.All(fontInfo.characters, cgi => Assert.Equal(11, cgi.bitmapToGenerate.Height));
             Assert.Contains(Columns(fontInfo.FindByCharacter('H').bitmapToGenerate), value => value != 0);
+
+            // A font whose canvas is under 11 rows gives no glyph.
+            FontInfo tiny = new FontInfo();
+            tiny.font = new Font("DejaVu Sans", 4);
+            Assert.False(tiny.GenerateFromString("H", false));
         }
 
         [Fact]
