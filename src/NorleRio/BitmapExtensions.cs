@@ -107,9 +107,10 @@ namespace NorleRio
             gr.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
             gr.SmoothingMode = SmoothingMode.AntiAlias;
             // Draws at a fixed 11-pixel height no matter what size the font argument has, and
-            // keeps only its family and style. The temporary font is not disposed.
+            // keeps only its family and style. The temporary font is disposed once drawn.
             var font2 = new Font(font.FontFamily, 11, font.Style, GraphicsUnit.Pixel);
             gr.DrawString(str, font2, Brushes.Black, new PointF(0, 0));
+            font2.Dispose();
 
             gr.Dispose();
         }

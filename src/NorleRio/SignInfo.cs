@@ -22,22 +22,21 @@ namespace NorleRio
         /// </summary>
         public Bitmap GenerateSignBitmap(SignMesg signMesg, FontInfo f, int line, bool addScrollSpace)
         {
-            int width = 0;
+            // Starts at -1 because there is one blank column fewer than characters. Every
+            // character adds its column, known or not, as the draw loops below advance.
+            int width = -1;
             string line1 = signMesg.Lines[line];
             foreach (char c in line1)
             {
-                if (width > 0)
-                {
-                    width++;
-                }
+                width++;
                 CharacterGenerationInfo cgi = f.FindByCharacter(c);
                 if (cgi != null)
                 {
                     width += cgi.bitmapToGenerate.Width;
                 }
             }
-            // Empty or unknown text would give a zero width, which Bitmap rejects, so the width is
-            // kept at one or more.
+            // Empty or unknown text could give a width under one, which Bitmap rejects, so the width
+            // is kept at one or more.
             if (width < 1) width = 1;
             // This is for scrolling text only.
             if (signMesg.signType == SignType.Scrolling)
@@ -136,6 +135,7 @@ namespace NorleRio
                         // Export passes false so that no blank lead-in columns go into the file.
                         Bitmap b = GenerateSignBitmap(s, f, nLine, false);
                         int[] intArray = f.GenerateBitmapIntArray(b);
+                        b.Dispose();
                         if (nLine == 0)
                         {
                             // The column count comes from line 0 only, even though rolling lines

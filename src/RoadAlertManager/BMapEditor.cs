@@ -92,11 +92,33 @@ namespace RoadAlertManager
 				{
                     rowCount = value;
                 }
+				if (srcImage != null)
+				{
+					ResizeImage();
+				}
                 UpdateSize();
                 Invalidate();
 			}
 		}
 
+
+		/// <summary>
+		/// Remakes the bitmap at the grid's size, keeping the dots that still fit, so that the grid
+		/// and the bitmap stay in step.
+		/// </summary>
+		private void ResizeImage()
+		{
+			Bitmap oldImage = srcImage;
+			srcImage = new Bitmap(colCount, rowCount);
+			ClearImage();
+			for (int row = 0; row < Math.Min(rowCount, oldImage.Height); row++)
+			{
+				for (int col = 0; col < Math.Min(colCount, oldImage.Width); col++)
+				{
+					srcImage.SetPixel(col, row, oldImage.GetPixel(col, row));
+				}
+			}
+		}
 
 		public bool EditMode
 		{
@@ -311,6 +333,10 @@ namespace RoadAlertManager
 					val = 1;
 				}
 				colCount = val;
+				if (srcImage != null)
+				{
+					ResizeImage();
+				}
                 UpdateSize();
 			}
 		}

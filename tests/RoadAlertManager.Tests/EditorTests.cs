@@ -74,6 +74,11 @@ namespace RoadAlertManager.Tests
             editor.DeleteColumn(Direction.Right);
             Assert.Equal("1,5 of 3", Dots(editor));
 
+            // A taller grid takes a taller bitmap, so painting never reads past its last row.
+            editor.RowCount = 13;
+            Assert.Equal(13, editor.Image.Height);
+            Assert.Equal("1,5 of 3", Dots(editor));
+
             editor.Clear();
             Assert.Equal(" of 3", Dots(editor));
         }
