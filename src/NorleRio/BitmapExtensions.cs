@@ -63,10 +63,10 @@ namespace NorleRio
             Graphics gr = Graphics.FromImage(outputBitmap);
             gr.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
             gr.SmoothingMode = SmoothingMode.AntiAlias;
-            var quadrileteral = new Rectangle(0, 0, outputBitmap.Width, outputBitmap.Height);
+            var bitmapRect = new Rectangle(0, 0, outputBitmap.Width, outputBitmap.Height);
 
-            //make the rectangle the dimensions of just the textboxes region
-            var parallelogram = new Rectangle(0, 0, outputBitmap.Width, 11);
+            // The top 11 rows of the bitmap.
+            var topRowsRect = new Rectangle(0, 0, outputBitmap.Width, 11);
             var format = new StringFormat();
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center; // Vertical alignment
@@ -80,14 +80,14 @@ namespace NorleRio
 
             // Maps the whole bitmap rectangle onto the top 11 rows, so the centred glyph is
             // squeezed vertically into 11 pixels.
-            gr.Transform = new Matrix(quadrileteral, destinationPoints);
+            gr.Transform = new Matrix(bitmapRect, destinationPoints);
 
             Brush b = new SolidBrush(Control.DefaultBackColor);
             // Clears only the top 11 rows to the control background colour, which is not black, so
             // those rows read as empty.
-            gr.FillRectangle(b, parallelogram);
+            gr.FillRectangle(b, topRowsRect);
             b.Dispose();
-            gr.DrawString(str, font, Brushes.Black, quadrileteral, format);
+            gr.DrawString(str, font, Brushes.Black, bitmapRect, format);
 
             gr.Dispose();
         }
@@ -108,9 +108,9 @@ namespace NorleRio
             gr.SmoothingMode = SmoothingMode.AntiAlias;
             // Draws at a fixed 11-pixel height no matter what size the font argument has, and
             // keeps only its family and style. The temporary font is disposed once drawn.
-            var font2 = new Font(font.FontFamily, 11, font.Style, GraphicsUnit.Pixel);
-            gr.DrawString(str, font2, Brushes.Black, new PointF(0, 0));
-            font2.Dispose();
+            var pixelFont = new Font(font.FontFamily, 11, font.Style, GraphicsUnit.Pixel);
+            gr.DrawString(str, pixelFont, Brushes.Black, new PointF(0, 0));
+            pixelFont.Dispose();
 
             gr.Dispose();
         }
@@ -123,9 +123,9 @@ namespace NorleRio
         static public void FillBitmap(this Bitmap outputBitmap, Color color)
         {
             Graphics gr = Graphics.FromImage(outputBitmap);
-            var parallelogram = new Rectangle(0, 0, outputBitmap.Width, outputBitmap.Height);
+            var bitmapRect = new Rectangle(0, 0, outputBitmap.Width, outputBitmap.Height);
             Brush b = new SolidBrush(color);
-            gr.FillRectangle(b, parallelogram);
+            gr.FillRectangle(b, bitmapRect);
             b.Dispose();
 
             gr.Dispose();
@@ -411,7 +411,6 @@ namespace NorleRio
 
                 }
             }
-            return;
         }
         #endregion
     }
