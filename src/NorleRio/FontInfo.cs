@@ -50,8 +50,8 @@ namespace NorleRio
                         int setter = 1;
                         for (int row = 0; row < cgi.bitmapToGenerate.Height; row++)
                         {
-                            Color bpx = cgi.bitmapToGenerate.GetPixel(col, row);
-                            if (bpx.ToArgb() == Color.Black.ToArgb())
+                            Color pix = cgi.bitmapToGenerate.GetPixel(col, row);
+                            if (pix.ToArgb() == Color.Black.ToArgb())
                             {
                                 value |= setter;
                             }
@@ -148,7 +148,7 @@ namespace NorleRio
             // bitmapOriginal.
             BitmapBorder commonBorder = this.findTightestCommonBitmapBorder();
 
-            bool bAny = false;
+            bool anyFailed = false;
             foreach (CharacterGenerationInfo cgi in characters)
             {
                 if (cgi.NewlyGenerated || generateAll)
@@ -156,7 +156,7 @@ namespace NorleRio
                     cgi.bitmapToGenerate = cgi.bitmapOriginal.Manipulate(commonBorder, WidthOfSpace, cgi.bitmapOriginal.Height); 
                     if (cgi.bitmapToGenerate == null)
                     {
-                        bAny = true;
+                        anyFailed = true;
                         // Processing stops at the first failure, so characters after it keep their
                         // earlier bitmaps.
                         break;
@@ -167,7 +167,7 @@ namespace NorleRio
                 }
             }
 
-            return !bAny;
+            return !anyFailed;
         }
 
         /// <summary>

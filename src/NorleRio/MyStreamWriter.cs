@@ -21,7 +21,7 @@ namespace NorleRio
         {
             // Only the string overloads are hooked; other Write overloads, such as Write(int),
             // leave the CRC unchanged. Non-ASCII characters are hashed as '?'.
-            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(value);
+            byte[] bytes = Encoding.ASCII.GetBytes(value);
             foreach (byte b in bytes)
             {
                 this.crc = CRC16.CRC16_single(crc, b);

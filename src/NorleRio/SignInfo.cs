@@ -25,8 +25,8 @@ namespace NorleRio
             // Starts at -1 because there is one blank column fewer than characters. Every
             // character adds its column, known or not, as the draw loops below advance.
             int width = -1;
-            string line1 = signMesg.Lines[line];
-            foreach (char c in line1)
+            string lineText = signMesg.Lines[line];
+            foreach (char c in lineText)
             {
                 width++;
                 CharacterGenerationInfo cgi = f.FindByCharacter(c);
@@ -66,9 +66,9 @@ namespace NorleRio
             }
             if (signMesg.RightToLeft)
             {
-                for (int ncChar = line1.Length - 1; ncChar >= 0; ncChar--)
+                for (int ncChar = lineText.Length - 1; ncChar >= 0; ncChar--)
                 {
-                    CharacterGenerationInfo cgi = f.FindByCharacter(line1[ncChar]);
+                    CharacterGenerationInfo cgi = f.FindByCharacter(lineText[ncChar]);
                     if (cgi != null)
                     {
                         b.AddBitmap(cgi.bitmapToGenerate, xPos);
@@ -79,7 +79,7 @@ namespace NorleRio
             }
             else
             {
-                foreach (char c in line1)
+                foreach (char c in lineText)
                 {
                     CharacterGenerationInfo cgi = f.FindByCharacter(c);
                     if (cgi != null)
@@ -144,13 +144,13 @@ namespace NorleRio
                         }
                         while (ncInt < intArray.Length)
                         {
-                            List<string> t = new List<string>();
-                            t.Add(string.Format("D{0}", nLine + 1));
+                            List<string> fields = new List<string>();
+                            fields.Add(string.Format("D{0}", nLine + 1));
                             for (int j = 0; j < 20 && ncInt < intArray.Length; j++)
                             {
-                                t.Add(intArray[ncInt++].ToString());
+                                fields.Add(intArray[ncInt++].ToString());
                             }
-                            myStreamWriter.WriteLine(string.Join(",", t.ToArray()));
+                            myStreamWriter.WriteLine(string.Join(",", fields));
                         }
                     }
                     numberToDisplay++;
