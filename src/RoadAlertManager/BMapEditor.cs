@@ -2,7 +2,6 @@ namespace RoadAlertManager
 {
 	using System;
 	using System.Drawing;
-    using System.Drawing.Imaging;
 	using System.Windows.Forms;
 
 	/// <summary>
@@ -327,12 +326,11 @@ namespace RoadAlertManager
 			get {return colCount;}
 			set 
 			{
-				int val = value;
-				if (val < 1)
+				if (value < 1)
 				{
-					val = 1;
+					value = 1;
 				}
-				colCount = val;
+				colCount = value;
 				if (srcImage != null)
 				{
 					ResizeImage();
